@@ -510,6 +510,11 @@ public class DataManager : StaticObject {
 	}
 
     //----------------------------------------------------------------------------------------------------
+    public void save_to_icloud() {
+        StartCoroutine(co_save_cloud_data());
+    }
+
+    //----------------------------------------------------------------------------------------------------
     IEnumerator co_save_cloud_data(){
         isSaveCloudData = true;
         isCloudSuccess = false;
@@ -556,6 +561,11 @@ public class DataManager : StaticObject {
         GpgsCloud.instance().Load("userData4", on_load_data4_from_cloud);
         GpgsCloud.instance().Load("userData5", on_load_data5_from_cloud);
         GpgsCloud.instance().Load("userData6", on_load_data6_from_cloud);
+    }
+
+    //----------------------------------------------------------------------------------------------------
+    public void load_from_icloud() {
+        StartCoroutine(co_load_cloud_data());
     }
 
     //----------------------------------------------------------------------------------------------------

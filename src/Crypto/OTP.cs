@@ -1,0 +1,5 @@
+namespace Core.Crypto {
+
+    public class OTP {
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class StaticObject : MonoBehaviour {
+
+    //----------------------------------------------------------------------------------------------------
+    protected void _Awake() {
+        DontDestroyOnLoad(gameObject);
+    }
+}
