@@ -13,7 +13,7 @@ using Xunit;
 public abstract class GameTest : IDisposable {
 
     //-----------------------------------------------------------------------------------------
-    protected String m_root = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid());
+    private String m_root = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid());
 
     //----------------------------------------------------------------------------------------------------
     protected GameTest() {
