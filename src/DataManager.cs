@@ -240,7 +240,7 @@ public class DataManager : StaticObject {
         }
 
 		BinaryFormatter bf = new BinaryFormatter();
-		FileStream file = File.Open(_path, FileMode.Open);
+		using FileStream file = File.Open(_path, FileMode.Open);
 
         m_secureData = (UserSecureData)bf.Deserialize(file);
 		file.Close();
@@ -254,7 +254,7 @@ public class DataManager : StaticObject {
             return;
         }
 
-        FileStream file = File.Open(_path, FileMode.Open);
+        using FileStream file = File.Open(_path, FileMode.Open);
         Byte[] _bytes = new Byte[file.Length];
         file.Read(_bytes, 0, (Int32)file.Length);
 
@@ -271,7 +271,7 @@ public class DataManager : StaticObject {
             return;
         }
 
-        FileStream file = File.Open(_path, FileMode.Open);
+        using FileStream file = File.Open(_path, FileMode.Open);
         Byte[] _bytes = new Byte[file.Length];
         file.Read(_bytes, 0, (Int32)file.Length);
         m_userData.m_itemUserData = Helper.Deserialize<Dictionary<String, List<ItemUserData>>>(Helper.Decrypt(_bytes, "SAVE_KEY_PREFIX.2" + m_secureData.secureKey + "SAVE_KEY_SUFFIX"));
@@ -287,7 +287,7 @@ public class DataManager : StaticObject {
             return;
         }
 
-        FileStream file = File.Open(_path, FileMode.Open);
+        using FileStream file = File.Open(_path, FileMode.Open);
         Byte[] _bytes = new Byte[file.Length];
         file.Read(_bytes, 0, (Int32)file.Length);
         m_userData.m_listClearedStage = Helper.Deserialize<List<_DataIC>>(Helper.Decrypt(_bytes, "SAVE_KEY_PREFIX.3" + m_secureData.secureKey + "SAVE_KEY_SUFFIX"));
@@ -303,7 +303,7 @@ public class DataManager : StaticObject {
             return;
         }
 
-        FileStream file = File.Open(_path, FileMode.Open);
+        using FileStream file = File.Open(_path, FileMode.Open);
         Byte[] _bytes = new Byte[file.Length];
         file.Read(_bytes, 0, (Int32)file.Length);
         m_userData.m_seure = Helper.Deserialize<Dictionary<String, ObscuredString>>(Helper.Decrypt(_bytes, "SAVE_KEY_PREFIX.4" + m_secureData.secureKey + "SAVE_KEY_SUFFIX"));
@@ -319,7 +319,7 @@ public class DataManager : StaticObject {
             return;
         }
 
-        FileStream file = File.Open(_path, FileMode.Open);
+        using FileStream file = File.Open(_path, FileMode.Open);
         Byte[] _bytes = new Byte[file.Length];
         file.Read(_bytes, 0, (Int32)file.Length);
         m_userData.m_coupon = Helper.Deserialize<Dictionary<String, ObscuredString>>(Helper.Decrypt(_bytes, "SAVE_KEY_PREFIX.5" + m_secureData.secureKey + "SAVE_KEY_SUFFIX"));
@@ -335,7 +335,7 @@ public class DataManager : StaticObject {
             return;
         }
 
-        FileStream file = File.Open(_path, FileMode.Open);
+        using FileStream file = File.Open(_path, FileMode.Open);
         Byte[] _bytes = new Byte[file.Length];
         file.Read(_bytes, 0, (Int32)file.Length);
         m_userData.m_units = Helper.Deserialize<Dictionary<String, List<UnitUserData>>>(Helper.Decrypt(_bytes, "SAVE_KEY_PREFIX.6" + m_secureData.secureKey + "SAVE_KEY_SUFFIX"));
@@ -351,7 +351,7 @@ public class DataManager : StaticObject {
             return;
         }
 
-        FileStream file = File.Open(_path, FileMode.Open);
+        using FileStream file = File.Open(_path, FileMode.Open);
         Byte[] _bytes = new Byte[file.Length];
         file.Read(_bytes, 0, (Int32)file.Length);
         m_userData.m_upgrades = Helper.Deserialize<List<UpgradeUserData>>(Helper.Decrypt(_bytes, "SAVE_KEY_PREFIX.7" + m_secureData.secureKey + "SAVE_KEY_SUFFIX"));

@@ -49,4 +49,19 @@ public class StartTests : GameTest {
         Assert.Equal(1234, Globals.instance().Get_curGold());
         Assert.Equal(5, Globals.instance().Get_curTrophy());
     }
+
+    //----------------------------------------------------------------------------------------------------
+    [Fact]
+    public void a_damaged_file_fails_its_load_and_stays_free_to_be_saved_again() {
+        DataManager dataManager = start();
+        foreach(String path in Directory.GetFiles(Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH"), "*.dat")) {
+            File.WriteAllBytes(path, new Byte[32]);
+        }
+
+        foreach(Action load in new Action[] { dataManager.load_user_data, dataManager.load_user_data1, dataManager.load_etc_data1, dataManager.load_etc_data2,
+                dataManager.load_etc_data3, dataManager.load_etc_data4, dataManager.load_etc_data5, dataManager.load_etc_data6 }) {
+            Assert.ThrowsAny<Exception>(load);
+        }
+        dataManager.save();
+    }
 }
