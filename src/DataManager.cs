@@ -101,7 +101,7 @@ public class DataManager : StaticObject {
             m_secureData.randomM = (uint)UnityEngine.Random.Range(1001, 32767);
             m_secureData.randomK = (uint)UnityEngine.Random.Range(1001, 65535);
 
-            m_rand.init((Int32)instance().m_secureData.randomS, (uint)instance().m_secureData.randomM, (uint)instance().m_secureData.randomK, 1000000);
+            m_rand.init(instance().m_secureData.randomS, instance().m_secureData.randomM, instance().m_secureData.randomK, 1000000);
             m_secureData.secureKey = m_rand.rand() + 1;
 
             System.Guid id = System.Guid.NewGuid();
