@@ -104,8 +104,7 @@ public class DataManager : StaticObject {
             m_rand.init(instance().m_secureData.randomS, instance().m_secureData.randomM, instance().m_secureData.randomK, 1000000);
             m_secureData.secureKey = m_rand.rand() + 1;
 
-            System.Guid id = System.Guid.NewGuid();
-            string strId = id.ToString();
+            string strId = System.Guid.NewGuid().ToString();
             m_secureData.name = strId.Substring(20);
             m_secureData.name2 = strId.Substring(0, 20);
 
